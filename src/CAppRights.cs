@@ -3,7 +3,6 @@ using System.Data;
 using System.Data.SqlClient;
 
 using PRITATO.KaiFaPingTai.Base;
-using PRITATO.KaiFaPingTai.PingTaiData.Processor;
 using PRITATO.KaiFaPingTai.PingTaiData.WenZhong;
 using PRITATO.KaiFaPingTai.FormPlat.DataWork;
 using PRITATO.KaiFaPingTai.PingTaiData.InstData;

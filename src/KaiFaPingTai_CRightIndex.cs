@@ -31,6 +31,15 @@ namespace PRITATO.KaiFaPingTai.RightModel
 		public const int GuiDangBenBuMen = 1062;	//归档本部门各级部门权限为1062
 		public const int GuiDangQuanBu = 1063;	//归档全部权限为1063
 		public const int DaYinKongZhi = 1071;	//打印控制全部权限为1071
+
+		public const int eAll = YueDuQuanBu;						//阅读全部
+		public const int eDeptBrowse = YueDuBenBuMen;				//阅读本部门
+		public const int ePersonBrowse = YueDuBenRen;				//阅读本人
+		public const int eDeleteAll_RoleRight = ShanChuQuanBu;		//删除全部
+		public const int ePersonWrite_RoleRight = XiuGaiBenRen;		//修改本人
+		public const int eDeptWrite_RoleRight = XiuGaiBenBuMen;		//修改本部门
+		public const int ePersonRead_RoleRight = YueDuBenRen;		//阅读本人
+		public const int eDeptRead_RoleRight = YueDuBenBuMen;		//阅读本部门
 		#endregion
 	}
     //各模块权限系列号的定义
