@@ -425,15 +425,15 @@ namespace PRITATO.KaiFaPingTai.RightModel
 				if (this._CurDataWork != null && this._CurDataWork.FlowData != null)
 					this._FlowData = this._CurDataWork.FlowData;
 				// A rights list already on the DataWork is used as it is. Otherwise rows with
-				// QuanXianDuiXiang=2 are loaded: per instance when the id is > 0, else from the
+				// QuanXianDuiXiang=1 are loaded: per instance when the id is > 0, else from the
 				// document type template.
 				if (oFormAttRights == null)
 				{
 					oFormAttRights = new PRITATO.KaiFaPingTai.FormPlat.DataWork.CFormAttDocRights(this._FuWuQiBiaoShi);
 					if (alWenZhongShiLi > 0)
-						sResult = oFormAttRights.Init("QuanXianDuiXiang=2 And WenZhongShiLi=" + alWenZhongShiLi.ToString(), "");
+						sResult = oFormAttRights.Init("QuanXianDuiXiang=1 And WenZhongShiLi=" + alWenZhongShiLi.ToString(), "");
 					else
-						sResult = oFormAttRights.InitByTemplate("QuanXianDuiXiang=2 And WenZhongBiaoShi=" + this._WenZhongBiaoShi.ToString(), "");
+						sResult = oFormAttRights.InitByTemplate("QuanXianDuiXiang=1 And WenZhongBiaoShi=" + this._WenZhongBiaoShi.ToString(), "");
 				}
 				if (sResult != "") return sResult;
 				int iCount = oFormAttRights.Count;
@@ -574,7 +574,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
 					PRITATO.KaiFaPingTai.FormPlat.DataWork.CFormAttDocRight item = oFormAttRights.Item(iRight);
 					// Only the first 200 entry counts. A read denial returns at once, leaving add
 					// and delete flags as they were.
-					if (oFormAttRights.Item(iRight).QuanXianDuiXiang == 200)//读
+					if (item.DuiXiangBiaoShi == 200)//读
 					{
 						iResult = this.ProcessReadPermission((int)item.QuanXianLeiXing, item.HuanJieQuanXian, item.XiTongQuanXian);
 						if (iResult > 0)
@@ -591,7 +591,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
 				for (iRight=0; iRight<iCount; iRight++)
 				{
 					PRITATO.KaiFaPingTai.FormPlat.DataWork.CFormAttDocRight item = oFormAttRights.Item(iRight);
-					if (oFormAttRights.Item(iRight).QuanXianDuiXiang == 201)//添加
+					if (item.DuiXiangBiaoShi == 201)//添加
 					{
 						iResult = this.ProcessWritePermission((int)item.QuanXianLeiXing, item.HuanJieQuanXian, item.XiTongQuanXian);
 						if (iResult > 0)
@@ -608,7 +608,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
 				for (iRight=0; iRight<iCount; iRight++)
 				{
 					PRITATO.KaiFaPingTai.FormPlat.DataWork.CFormAttDocRight item = oFormAttRights.Item(iRight);
-					if (oFormAttRights.Item(iRight).QuanXianDuiXiang == 202)//删除
+					if (item.DuiXiangBiaoShi == 202)//删除
 					{
 						iResult = this.ProcessWritePermission((int)item.QuanXianLeiXing, item.HuanJieQuanXian, item.XiTongQuanXian);
 						if (iResult > 0)
@@ -780,8 +780,8 @@ namespace PRITATO.KaiFaPingTai.RightModel
 			else
 			{
 				// With no scope term, participation is joined to the level term with And, or
-				// stands alone. With neither, only the level term is left and it becomes the whole
-				// filter.
+				// stands alone. With neither, the level term alone does not open the list and the
+				// filter stays " 1=2 ".
 				if ( strSure != "" )
 				{
 					if ( strResult == "" )
@@ -791,8 +791,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
 				}
 				else
 				{
-					// Nothing was built, so the method returns with the filter still " 1=2 ".
-					if ( strResult == "" )
+					if ( strResult != "" )
 						return sResult;
 				}
 			}
@@ -927,7 +926,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
 				}
 				else
 				{
-					if ( strResult == "" )
+					if ( strResult != "" )
 						return sResult;
 				}
 			}

@@ -439,9 +439,9 @@ namespace PRITATO.KaiFaPingTai.RightModel
                         }
                         else
                         {
-                            // Clauses from separate processor rows are joined with And, so a row
-                            // has to satisfy every row's department or person condition.
-                            vsOr1 = vsOr1 + " And (" + _objYeWuLeiXing.YeWuZhuBiao + ".ZhuanWenDanWeiBiaoShi In ("
+                            // Clauses from separate processor rows are joined with Or, so a row
+                            // that satisfies any row's department or person condition is seen.
+                            vsOr1 = vsOr1 + " Or (" + _objYeWuLeiXing.YeWuZhuBiao + ".ZhuanWenDanWeiBiaoShi In ("
                                 + vsDeptBiaoShiS + ")) ";
                         }
                     }//if
@@ -455,7 +455,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
                         }
                         else
                         {
-                            vsOr1 = vsOr1 + " And (" + _objYeWuLeiXing.YeWuZhuBiao + ".ZhuanGaoRenBiaoShi in ("
+                            vsOr1 = vsOr1 + " Or (" + _objYeWuLeiXing.YeWuZhuBiao + ".ZhuanGaoRenBiaoShi in ("
                             + vsRengYuanBiaoShiS.ToString() + ")) ";
                         }
                     }//if
@@ -708,7 +708,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
                         }
                         else
                         {
-                            vsOr1 = vsOr1 + " And (" + _objYeWuLeiXing.YeWuZhuBiao + ".ZhuanWenDanWeiBiaoShi In ("
+                            vsOr1 = vsOr1 + " Or (" + _objYeWuLeiXing.YeWuZhuBiao + ".ZhuanWenDanWeiBiaoShi In ("
                                 + vsDeptBiaoShiS + ")) ";
                         }
                     }//if
@@ -722,7 +722,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
                         }
                         else
                         {
-                            vsOr1 = vsOr1 + " And (" + _objYeWuLeiXing.YeWuZhuBiao + ".ZhuanGaoRenBiaoShi in ("
+                            vsOr1 = vsOr1 + " Or (" + _objYeWuLeiXing.YeWuZhuBiao + ".ZhuanGaoRenBiaoShi in ("
                             + vsRengYuanBiaoShiS.ToString() + ")) ";
                         }
                     }//if
@@ -2078,11 +2078,13 @@ namespace PRITATO.KaiFaPingTai.RightModel
                 vsMyBusyTemplateRightIndex = ";"
                     + ((int)CRightIndex.ePersonRead_RoleRight).ToString() + ";";
 
-                // The ePersonRead index grants editing outright; the record's author is not
-                // compared here.
+                // The ePersonRead index grants editing of the records that processor's user
+                // created.
                 if (vsBusyTemplateRightIndex.IndexOf(vsMyBusyTemplateRightIndex) > -1)
                 {
-                    return true;
+                    if (_colProcessor.Item(vi).UserBiaoShi != -1
+                        && _colProcessor.Item(vi).UserBiaoShi == _MainSysData.ZhuanGaoRenBiaoShi)
+                        return true;
                 }//if
             }//for
             #endregion 检查当前用户是否具有"检出权限-个人-所创建的文"
