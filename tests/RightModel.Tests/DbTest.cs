@@ -116,16 +116,30 @@ namespace RightModel.Tests
 				WenZhong, quanXianDuiXiang, duiXiangBiaoShi, type, biaoDan, steps, roles);
 		}
 
-		/// <summary>The ids of the main table's rows that a list filter lets through, in order.</summary>
-		protected static string Visible(string filter)
+		/// <summary>The first column of a query's rows, joined by ','.</summary>
+		protected static string Ids(string sql)
 		{
 			List<string> ids = new List<string>();
 			using (NpgsqlConnection con = Connect())
-			using (NpgsqlCommand cmd = new NpgsqlCommand("Select HangBiaoShi From " + MainTable + " Where " + filter + " Order By HangBiaoShi", con))
+			using (NpgsqlCommand cmd = new NpgsqlCommand(sql, con))
 			using (NpgsqlDataReader r = cmd.ExecuteReader())
 			{
-				while (r.Read()) ids.Add(r.GetInt64(0).ToString());
+				while (r.Read()) ids.Add(r.GetValue(0).ToString());
 			}
+			return string.Join(",", ids);
+		}
+
+		/// <summary>The ids of the main table's rows that a list filter lets through, in order.</summary>
+		protected static string Visible(string filter)
+		{
+			return Ids("Select HangBiaoShi From " + MainTable + " Where " + filter + " Order By HangBiaoShi");
+		}
+
+		/// <summary>A list of ids in any order, sorted and joined by ','.</summary>
+		protected static string Sorted(string list, char separator)
+		{
+			string[] ids = list.Split(separator);
+			Array.Sort(ids, string.CompareOrdinal);
 			return string.Join(",", ids);
 		}
 
