@@ -143,11 +143,6 @@ namespace RightModel.Tests
 			return string.Join(",", ids);
 		}
 
-		protected static long Count(string sql)
-		{
-			return Convert.ToInt64(Run(sql, new object[0]));
-		}
-
 		public void Dispose()
 		{
 			for (int i = _Undo.Count - 1; i >= 0; i--) Run(_Undo[i], new object[0]);
