@@ -85,6 +85,20 @@ namespace RightModel.Tests
 		}
 
 		[Fact]
+		public void ViewAllRight_OpensTheList()
+		{
+			Org();
+			DocType(0, false);
+			Grant(Unit, CRightIndex.eAll);
+			Record(1, 0, Other, 900777);
+			string filter;
+			Assert.Equal("", new CAppRights(Server, User, WenZhong, -1).GetListFilterSQL(out filter));
+			Assert.Equal(" 1=1 ", filter);
+			Assert.Equal("", new CAppRight(Server, User, WenZhong).GetListFilterSQL(out filter));
+			Assert.Equal("1", Visible(filter));
+		}
+
+		[Fact]
 		public void AppRight_LevelTermAloneKeepsTheListClosed()
 		{
 			Org();
