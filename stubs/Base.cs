@@ -196,8 +196,8 @@ namespace PRITATO.KaiFaPingTai.Base
 		internal static string SelectSQL(string asTable, string asFilter, string asOrder)
 		{
 			string s = "Select * From " + asTable;
-			if (asFilter != null && asFilter != "") s += " Where " + asFilter;
-			if (asOrder != null && asOrder != "") s += " Order By " + asOrder;
+			if (asFilter != "") s += " Where " + asFilter;
+			if (asOrder != "") s += " Order By " + asOrder;
 			return s;
 		}
 	}
