@@ -367,13 +367,13 @@ namespace PRITATO.KaiFaPingTai.RightModel
 
 		#region 判断开发平台管理员
 		/// <summary>
-		/// 判断当前用户是否为开发平台管理员，所有用户均视为管理员
+		/// 判断当前用户是否为开发平台管理员，即是否具有"开发平台管理员"权限
 		/// </summary>
 		/// <param name="alUserBiaoShi">当前用户标识</param>
 		/// <returns></returns>
 		public bool IsKaiFaPingTaiAdmin(long alUserBiaoShi)
 		{
-			bool bRet = true;
+			bool bRet = HasRight(alUserBiaoShi, "开发平台管理员") > 0;
 			return bRet;
 		}
 		#endregion

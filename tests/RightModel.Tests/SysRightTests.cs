@@ -20,6 +20,18 @@ namespace RightModel.Tests
 		}
 
 		[Fact]
+		public void KaiFaPingTaiAdmin_OnlyAHolderOfTheRight()
+		{
+			Org();
+			Insert("G_QuanXianFenLei", "BiaoShi,MingCheng", 900011L, "开发平台管理员");
+			Role(900011, User, -1, 1);
+
+			CSysRight right = new CSysRight();
+			Assert.True(right.IsKaiFaPingTaiAdmin(User));
+			Assert.False(right.IsKaiFaPingTaiAdmin(Other));
+		}
+
+		[Fact]
 		public void Secrecy_LoginLevelAndQueryRights()
 		{
 			Org();
