@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Collections;
+using System.Globalization;
 
 namespace PRITATO.KaiFaPingTai.RightModel
 {
@@ -150,8 +151,8 @@ namespace PRITATO.KaiFaPingTai.RightModel
 			_InnerSQL = "select Count(HangBiaoShi) from G_QuanXian where quanxianbiaoshi in " + 
 				"(select BiaoShi from G_QuanXianFenLei where mingcheng = '" + lsMingCheng + "') and " + 
 				"shifoushengxiao = '1' and (duixiangbiaoshi in " + _DeptGroupUserSQL + ") and ";
-			_InnerSQL = _InnerSQL + "KaiShiRiQi <= '" + (DateTime.Now.ToShortDateString()) + "' and ";
-			_InnerSQL = _InnerSQL + "JieShuRiQi >= '" + (DateTime.Now.ToShortDateString()) + "' ";
+			_InnerSQL = _InnerSQL + "KaiShiRiQi <= '" + (DateTime.Now.ToString("yyyyMMdd", CultureInfo.InvariantCulture)) + "' and ";
+			_InnerSQL = _InnerSQL + "JieShuRiQi >= '" + (DateTime.Now.ToString("yyyyMMdd", CultureInfo.InvariantCulture)) + "' ";
 			PRITATO.KaiFaPingTai.Base.CDBBase cDB = new PRITATO.KaiFaPingTai.Base.CDBBase(_FuWuQiBiaoShi);
 			string tmp = "";
 			try
@@ -182,8 +183,8 @@ namespace PRITATO.KaiFaPingTai.RightModel
 			_InnerSQL = "select Count(HangBiaoShi) from G_QuanXian where (quanxianbiaoshi in (" + 
 				ls + ") and " + 
 				"shifoushengxiao = '1' and (duixiangbiaoshi in " + _DeptGroupUserSQL + ") and ";
-			_InnerSQL = _InnerSQL + "KaiShiRiQi <= '" + (DateTime.Now.ToShortDateString()) + "' and ";
-			_InnerSQL = _InnerSQL + "JieShuRiQi >= '" + (DateTime.Now.ToShortDateString()) + "' )";
+			_InnerSQL = _InnerSQL + "KaiShiRiQi <= '" + (DateTime.Now.ToString("yyyyMMdd", CultureInfo.InvariantCulture)) + "' and ";
+			_InnerSQL = _InnerSQL + "JieShuRiQi >= '" + (DateTime.Now.ToString("yyyyMMdd", CultureInfo.InvariantCulture)) + "' )";
 			if(asFilter != "")
 			{
 				_InnerSQL = _InnerSQL + " And (" + asFilter + ")";

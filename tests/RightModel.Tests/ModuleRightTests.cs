@@ -1,4 +1,5 @@
 using System.Data;
+using System.Globalization;
 using PRITATO.KaiFaPingTai.RightModel;
 using Xunit;
 
@@ -33,6 +34,25 @@ namespace RightModel.Tests
 			Assert.Equal(1, sys.HasRight(User, 900201L));
 			Assert.Equal(0, sys.HasRight(User, 900202L));
 			Assert.Equal(0, sys.HasRight(Other, 900201L));
+		}
+
+		[Fact]
+		public void NamedRights_InForceTodayWhateverTheCulture()
+		{
+			Org();
+			Insert("G_QuanXianFenLei", "BiaoShi,MingCheng", 900201L, "二次开发权限");
+			Role(900201, User, 0, 0);
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+			try
+			{
+				Assert.True(new CModuleRight(Server, User).IsFuncAdmin());
+				Assert.Equal(1, new CSysRight().HasRight(User, 900201L));
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]
