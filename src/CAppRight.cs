@@ -660,9 +660,9 @@ namespace PRITATO.KaiFaPingTai.RightModel
 				return sResult;
 			}
 			
-			if (this._MainSysData == null)
+			if (this._MainSysData == null || this._objYeWuLeiXing == null)
 			{
-				if (this._MainTableName == "")
+				if (this._MainTableName == "" || this._objYeWuLeiXing == null)
 				{
 					if (this._objYeWuLeiXing == null)
 					{
@@ -682,12 +682,13 @@ namespace PRITATO.KaiFaPingTai.RightModel
 					}
 					this._MainTableName = this._objYeWuLeiXing.YeWuZhuBiao;
 				}
-				this._MainSysData = new PRITATO.KaiFaPingTai.PingTaiData.InstData.CMainSysData(_FuWuQiBiaoShi, this._MainTableName);
+				if (this._MainSysData == null) this._MainSysData = new PRITATO.KaiFaPingTai.PingTaiData.InstData.CMainSysData(_FuWuQiBiaoShi, this._MainTableName);
 			}
 			
-			// The terms below take the table name from _objYeWuLeiXing.YeWuZhuBiao. So
-			// _objYeWuLeiXing must be set even when MainSysData was supplied from outside. The
-			// level term is added only when the main table has a MiJi field.
+			// The terms below take the table name from _objYeWuLeiXing.YeWuZhuBiao, so
+			// _objYeWuLeiXing is loaded above even when MainSysData was supplied from outside or
+			// left by a record check. The level term is added only when the main table has a MiJi
+			// field.
 			if (this._MainSysData.HasField( "MiJi" ))
 			{
 				CSysRight oRight = new CSysRight();

@@ -137,6 +137,21 @@ namespace RightModel.Tests
 		}
 
 		[Fact]
+		public void AppRight_AfterARecordCheckByTableName()
+		{
+			Org();
+			DocType(0, false);
+			Grant(User, CRightIndex.YueDuBenRen);
+			Record(1, 0, User, Unit);
+			Record(2, 0, Other, Unit);
+			CAppRight right = new CAppRight(Server, User, WenZhong);
+			right.HasDeletePermission(MainTable, 1);
+			string filter;
+			Assert.Equal("", right.GetListFilterSQL(out filter));
+			Assert.Equal("1", Visible(filter));
+		}
+
+		[Fact]
 		public void UnknownDocumentType_IsReported()
 		{
 			Org();
