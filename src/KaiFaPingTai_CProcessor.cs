@@ -198,9 +198,9 @@ namespace PRITATO.KaiFaPingTai.RightModel
 		{
 			get
 			{
-				if (_ModuleRight == null)
+				if (_BusyTemplateRightIndex == "")
 				{
-					_ModuleRight = new CModuleRight(_FuWuQiBiaoShi, _UserBiaoShi);
+					if (_ModuleRight == null) _ModuleRight = new CModuleRight(_FuWuQiBiaoShi, _UserBiaoShi);
 					_BusyTemplateRightIndex = _ModuleRight.GetBusyTemplateRightIndex(_WenZhongBiaoShi);
 				}
 				return _BusyTemplateRightIndex;

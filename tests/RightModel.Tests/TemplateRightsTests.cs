@@ -52,8 +52,12 @@ namespace RightModel.Tests
 		public void DeptScope_IsTheUsersUnitAndItsChildUnits()
 		{
 			Org();
+			Grant(User, CRightIndex.YueDuBenRen);
 			Assert.Equal("900001,900005", Sorted(new CAppRight(Server, User, WenZhong).DeptAndChildDeptBiaoShis, ';'));
-			Assert.Equal("900001,900005", Sorted(new CProcessor(Server, User, WenZhong).DeptAndChildDeptBiaoShis, ';'));
+			CProcessor processor = new CProcessor(Server, User, WenZhong);
+			Assert.Equal("900001,900005", Sorted(processor.DeptAndChildDeptBiaoShis, ';'));
+			// The rights list is still loaded after the department list.
+			Assert.Equal("1011", processor.BusyTemplateRightIndex);
 		}
 	}
 }
