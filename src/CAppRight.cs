@@ -1472,6 +1472,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
 			// -1 means no approval node, so the result is false without a query.
 			if (aiPiHeJieDianBiaoShi == -1)
 				return hasSendOrReadOverPermission;
+			CDBBase oDb = null;
 			try
 			{
 				// Matches pending items for this record, this document type and this node, where
@@ -1485,7 +1486,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
 				this._InnerSQL = this._InnerSQL + ")";
 				this._InnerSQL = this._InnerSQL + " Order by SheZhiRiQi";
 
-				CDBBase oDb = new CDBBase(_FuWuQiBiaoShi);
+				oDb = new CDBBase(_FuWuQiBiaoShi);
 				oDb.DataAccessManage.Open();
 				System.Data.IDataReader objDr = oDb.DataAccessManage.ExecuteReader(this._InnerSQL);
 				// Only the earliest row by SheZhiRiQi is read. A QiYongYueDu of "1" on that row
@@ -1507,6 +1508,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
 			catch (Exception exp) {
 				// Any failure logs the error and denies.
 				WriteErrInfo(exp.Message);
+				if (oDb != null) oDb.Clear();
 				hasSendOrReadOverPermission = false;
 			}
 			return hasSendOrReadOverPermission;

@@ -2140,7 +2140,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
             // A node id of -1 means the user has no approval node, so neither sending nor reading
             // over applies.
             if (aiPiHeJieDianBiaoShi == -1) return vbResult;    //当aiPiHeJieDianBiaoShi为-1时，直接返回false
-            CDBBase vDBase;
+            CDBBase vDBase = null;
             IDataReader vRd;
             try
             {
@@ -2193,6 +2193,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
             catch (Exception err)
             {
                 WriteErrInfo(err.Message);
+                if (vDBase != null) vDBase.Clear();
 
                 // Any failure is logged and reported as no permission.
                 vbResult = false;

@@ -54,6 +54,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
             string strErr = "";
             asJieDianBiaoShis = "";
             
+            CDBBase dbbase = null;
             try
             {
                 if (_colProcessor == null)
@@ -79,7 +80,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
 
                 strSQL += " Order by SheZhiRiQi";
 
-                CDBBase dbbase = new CDBBase(_FuWuQiBiaoShi);
+                dbbase = new CDBBase(_FuWuQiBiaoShi);
                 dbbase.DataAccessManage.Open();
                 IDataReader rData = dbbase.DataAccessManage.ExecuteReader(strSQL);
                 while (rData.Read())
@@ -97,6 +98,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
             {
                 strErr = ex.Message;
                 asJieDianBiaoShis = "";
+                if (dbbase != null) dbbase.Clear();
             }
             return strErr;
         }
@@ -109,6 +111,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
             asJieDianBiaoShis = "";
             asHuanJieBiaoShis = "";
             asPiHeHangBiaoShis = "";
+            CDBBase dbbase = null;
             try
             {
                 if (_colProcessor == null)
@@ -128,7 +131,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
 
                 strSQL += " Order by SheZhiRiQi";
 
-                CDBBase dbbase = new CDBBase(_FuWuQiBiaoShi);
+                dbbase = new CDBBase(_FuWuQiBiaoShi);
                 dbbase.DataAccessManage.Open();
                 IDataReader rData = dbbase.DataAccessManage.ExecuteReader(strSQL);
                 while (rData.Read())
@@ -149,6 +152,9 @@ namespace PRITATO.KaiFaPingTai.RightModel
             {
                 strErr = ex.Message;
                 asJieDianBiaoShis = "";
+                asHuanJieBiaoShis = "";
+                asPiHeHangBiaoShis = "";
+                if (dbbase != null) dbbase.Clear();
             }
             return strErr;
         }
