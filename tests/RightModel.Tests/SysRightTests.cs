@@ -13,20 +13,13 @@ namespace RightModel.Tests
 			Org();
 			Insert("G_QuanXianFenLei", "BiaoShi,MingCheng", 900010L, "测试权限");
 			Role(900010, Unit, -1, 1);
-
-			CSysRight right = new CSysRight();
-			Assert.Equal(1, right.HasRight(User, "测试权限"));
-			Assert.Equal(0, right.HasRight(Other, "测试权限"));
-		}
-
-		[Fact]
-		public void KaiFaPingTaiAdmin_OnlyAHolderOfTheRight()
-		{
-			Org();
 			Insert("G_QuanXianFenLei", "BiaoShi,MingCheng", 900011L, "开发平台管理员");
 			Role(900011, User, -1, 1);
 
 			CSysRight right = new CSysRight();
+			Assert.Equal(1, right.HasRight(User, "测试权限"));
+			Assert.Equal(0, right.HasRight(Other, "测试权限"));
+			// The development platform admin is only a holder of that right.
 			Assert.True(right.IsKaiFaPingTaiAdmin(User));
 			Assert.False(right.IsKaiFaPingTaiAdmin(Other));
 		}
