@@ -145,6 +145,7 @@ namespace RightModel.Tests
 			Record(1, 0, User, Unit);
 			Record(2, 0, Other, Unit);
 			CAppRight right = new CAppRight(Server, User, WenZhong);
+			// The check by table name leaves a main record behind, but no business type.
 			right.HasDeletePermission(MainTable, 1);
 			string filter;
 			Assert.Equal("", right.GetListFilterSQL(out filter));

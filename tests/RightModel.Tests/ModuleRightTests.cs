@@ -43,6 +43,7 @@ namespace RightModel.Tests
 			Insert("G_QuanXianFenLei", "BiaoShi,MingCheng", 900201L, "二次开发权限");
 			Role(900201, User, 0, 0);
 			CultureInfo culture = CultureInfo.CurrentCulture;
+			// Its short date puts the day first and counts years in the Buddhist era.
 			CultureInfo.CurrentCulture = new CultureInfo("th-TH");
 			try
 			{
