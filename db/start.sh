@@ -16,6 +16,11 @@ if [ -z "$(pg_lsclusters -h)" ]; then
 fi
 read -r ver name port status _ < <(pg_lsclusters -h | head -n 1)
 if [ "$status" != "online" ]; then
+  # A socket lock left by a server that is gone stops the start when its PID now belongs to another process.
+  lock=/var/run/postgresql/.s.PGSQL.$port.lock
+  if [ -f "$lock" ] && [ "$(cat "/proc/$(head -n 1 "$lock")/comm" 2>/dev/null)" != "postgres" ]; then
+    rm -f "$lock" "/var/run/postgresql/.s.PGSQL.$port"
+  fi
   pg_ctlcluster "$ver" "$name" start
 fi
 
