@@ -360,7 +360,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
                         // Wrapping both sides in ";" makes this a whole-entry match. For example,
                         // ";12;" does not match inside ";112;5;".
                         string vsBusyTemplateRightIndex = ";" + ColProcessor.Item(vi).BusyTemplateRightIndex + ";";
-                        string vsGKBusyTemplateRightIndex = ";" + ((int)CRightIndex.eAll).ToString() + ";";
+                        string vsGKBusyTemplateRightIndex = ";" + CRightIndex.eAll.ToString() + ";";
                         if (vsBusyTemplateRightIndex.IndexOf(vsGKBusyTemplateRightIndex) != -1)
                         {
                             // A processor holding the eAll index sees all rows, again limited only
@@ -388,7 +388,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
                         string vsBusyTemplateRightIndex = ";" + _colProcessor.Item(vi).BusyTemplateRightIndex + ";";
 
                         //按部门浏览
-                        string vsDeptBusyTemplateRightIndex = ";" + ((int)CRightIndex.eDeptBrowse).ToString() + ";";
+                        string vsDeptBusyTemplateRightIndex = ";" + CRightIndex.eDeptBrowse.ToString() + ";";
                         // Department browsing is checked first. The person browse index is looked
                         // at only when the department index is absent from the row.
                         if (vsBusyTemplateRightIndex.IndexOf(vsDeptBusyTemplateRightIndex) > -1)
@@ -408,7 +408,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
                         else
                         {
                             //按人员浏览
-                            string vsPersonBusyTemplateRightIndex = ";" + ((int)CRightIndex.ePersonBrowse).ToString() + ";";
+                            string vsPersonBusyTemplateRightIndex = ";" + CRightIndex.ePersonBrowse.ToString() + ";";
                             if (vsBusyTemplateRightIndex.IndexOf(vsPersonBusyTemplateRightIndex) > -1)
                             {
                                 // A user id of -1 is not added to the person list.
@@ -451,12 +451,12 @@ namespace PRITATO.KaiFaPingTai.RightModel
                         if (vsOr1 == "")
                         {
                             vsOr1 = " (" + _objYeWuLeiXing.YeWuZhuBiao + ".ZhuanGaoRenBiaoShi in ("
-                            + vsRengYuanBiaoShiS.ToString() + "))";
+                            + vsRengYuanBiaoShiS + "))";
                         }
                         else
                         {
                             vsOr1 = vsOr1 + " Or (" + _objYeWuLeiXing.YeWuZhuBiao + ".ZhuanGaoRenBiaoShi in ("
-                            + vsRengYuanBiaoShiS.ToString() + ")) ";
+                            + vsRengYuanBiaoShiS + ")) ";
                         }
                     }//if
                 }//if
@@ -638,7 +638,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
                     if (_colProcessor.Item(vi).BusyTemplateRightIndex != "")
                     {
                         string vsBusyTemplateRightIndex = ";" + ColProcessor.Item(vi).BusyTemplateRightIndex + ";";
-                        string vsGKBusyTemplateRightIndex = ";" + ((int)CRightIndex.eAll).ToString() + ";";
+                        string vsGKBusyTemplateRightIndex = ";" + CRightIndex.eAll.ToString() + ";";
                         if (vsBusyTemplateRightIndex.IndexOf(vsGKBusyTemplateRightIndex) != -1)
                         {
                             asFilterSQL = " 1=1 ";
@@ -662,7 +662,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
                         string vsBusyTemplateRightIndex = ";" + _colProcessor.Item(vi).BusyTemplateRightIndex + ";";
 
                         //按部门浏览
-                        string vsDeptBusyTemplateRightIndex = ";" + ((int)CRightIndex.eDeptBrowse).ToString() + ";";
+                        string vsDeptBusyTemplateRightIndex = ";" + CRightIndex.eDeptBrowse.ToString() + ";";
                         if (vsBusyTemplateRightIndex.IndexOf(vsDeptBusyTemplateRightIndex) > -1)
                         {
                             if (_colProcessor.Item(vi).DeptAndChildDeptBiaoShis != "")
@@ -680,7 +680,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
                         else
                         {
                             //按人员浏览
-                            string vsPersonBusyTemplateRightIndex = ";" + ((int)CRightIndex.ePersonBrowse).ToString() + ";";
+                            string vsPersonBusyTemplateRightIndex = ";" + CRightIndex.ePersonBrowse.ToString() + ";";
                             if (vsBusyTemplateRightIndex.IndexOf(vsPersonBusyTemplateRightIndex) > -1)
                             {
                                 if (_colProcessor.Item(vi).UserBiaoShi != -1)
@@ -718,12 +718,12 @@ namespace PRITATO.KaiFaPingTai.RightModel
                         if (vsOr1 == "")
                         {
                             vsOr1 = " (" + _objYeWuLeiXing.YeWuZhuBiao + ".ZhuanGaoRenBiaoShi in ("
-                            + vsRengYuanBiaoShiS.ToString() + "))";
+                            + vsRengYuanBiaoShiS + "))";
                         }
                         else
                         {
                             vsOr1 = vsOr1 + " Or (" + _objYeWuLeiXing.YeWuZhuBiao + ".ZhuanGaoRenBiaoShi in ("
-                            + vsRengYuanBiaoShiS.ToString() + ")) ";
+                            + vsRengYuanBiaoShiS + ")) ";
                         }
                     }//if
                 }//if
@@ -1334,7 +1334,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
 
             #region 检查是否有"删除"权限
             // The eDeleteAll index allows deleting any record of this type.
-            vsDeleteBusyTemplateRightIndex = ";" + ((int)CRightIndex.eDeleteAll_RoleRight).ToString() + ";";
+            vsDeleteBusyTemplateRightIndex = ";" + CRightIndex.eDeleteAll_RoleRight.ToString() + ";";
 
             for (vi = 0; vi < _colProcessor.Count; vi++)
             {
@@ -1348,7 +1348,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
             // Without workflow, owner and department write rights also allow deletion.
             if (_MainSysData.QiYongLiuCheng < 1)
             {
-                vsDeleteBusyTemplateRightIndex = ";" + ((int)CRightIndex.ePersonWrite_RoleRight).ToString() + ";";
+                vsDeleteBusyTemplateRightIndex = ";" + CRightIndex.ePersonWrite_RoleRight.ToString() + ";";
                 for (vi = 0; vi < _colProcessor.Count; vi++)
                 {
                     vsBusyTemplateRightIndex = ";" + _colProcessor.Item(vi).BusyTemplateRightIndex + ";";
@@ -1362,7 +1362,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
                     }//if
                 }//for
 
-                vsDeleteBusyTemplateRightIndex = ";" + ((int)CRightIndex.eDeptWrite_RoleRight).ToString() + ";";
+                vsDeleteBusyTemplateRightIndex = ";" + CRightIndex.eDeptWrite_RoleRight.ToString() + ";";
                 for (vi = 0; vi < _colProcessor.Count; vi++)
                 {
                     vsBusyTemplateRightIndex = ";" + _colProcessor.Item(vi).BusyTemplateRightIndex + ";";
@@ -1400,7 +1400,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
             // With workflow, only the owner right can allow deletion; department rights do not.
             if (_MainSysData.QiYongLiuCheng > 0)
             {
-                vsDeleteBusyTemplateRightIndex = ";" + ((int)CRightIndex.ePersonWrite_RoleRight).ToString() + ";";
+                vsDeleteBusyTemplateRightIndex = ";" + CRightIndex.ePersonWrite_RoleRight.ToString() + ";";
                 for (vi = 0; vi < _colProcessor.Count; vi++)
                 {
                     vsBusyTemplateRightIndex = ";" + _colProcessor.Item(vi).BusyTemplateRightIndex + ";";
@@ -2076,7 +2076,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
                     + _colProcessor.Item(vi).BusyTemplateRightIndex + ";";
 
                 vsMyBusyTemplateRightIndex = ";"
-                    + ((int)CRightIndex.ePersonRead_RoleRight).ToString() + ";";
+                    + CRightIndex.ePersonRead_RoleRight.ToString() + ";";
 
                 // The ePersonRead index grants editing of the records that processor's user
                 // created.
@@ -2097,7 +2097,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
                     + _colProcessor.Item(vi).BusyTemplateRightIndex + ";";
 
                 vsMyBusyTemplateRightIndex = ";"
-                    + ((int)CRightIndex.eDeptRead_RoleRight).ToString() + ";";
+                    + CRightIndex.eDeptRead_RoleRight.ToString() + ";";
 
                 if (vsBusyTemplateRightIndex.IndexOf(vsMyBusyTemplateRightIndex) > -1)
                 {
@@ -2161,7 +2161,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
                 _InnerSQL = _InnerSQL + " Where P_LiuZhuanZhuShuJu.ZhuGuanLianBiaoShi=" + alHangBiaoShi.ToString()
                     + " And P_LiuZhuanZhuShuJu.ZhongLei=" + _WenZhongBiaoShi.ToString();
                 _InnerSQL = _InnerSQL + " And P_LiuZhuanZhuShuJu.LiuZhuanZhuangTai=0 And P_PiHe_DaiBan.JieDianBiaoShi=" + aiPiHeJieDianBiaoShi.ToString();
-                _InnerSQL = _InnerSQL + " And ShiFouShengXiao=1 And P_PiHe_DaiBan.LiuZhuanZhuangTai in(0,3) And ( PiHeDuiXiang in (" + _colProcessor.ProcessorBiaoShis.ToString() + ")";
+                _InnerSQL = _InnerSQL + " And ShiFouShengXiao=1 And P_PiHe_DaiBan.LiuZhuanZhuangTai in(0,3) And ( PiHeDuiXiang in (" + _colProcessor.ProcessorBiaoShis + ")";
 
                 _InnerSQL = _InnerSQL + ")";
 

@@ -74,7 +74,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
                     strSQL += " And " + asFilter;
   
                 strSQL += " And P_PiHe_DaiBan.LiuZhuanZhuangTai in(0,3) And ( "
-                    + "PiHeDuiXiang in (" + _colProcessor.ProcessorBiaoShis.ToString() + ")";
+                    + "PiHeDuiXiang in (" + _colProcessor.ProcessorBiaoShis + ")";
 
                 strSQL += ")";
 
@@ -125,7 +125,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
                     + "  And ShiFouShengXiao=1 ";
 
                 strSQL += " And LiuZhuanZhuangTai in(0,3) And ( "
-                    + "PiHeDuiXiang in (" + _colProcessor.ProcessorBiaoShis.ToString() + ")";
+                    + "PiHeDuiXiang in (" + _colProcessor.ProcessorBiaoShis + ")";
 
                 strSQL += ")";
 

@@ -159,8 +159,8 @@ namespace PRITATO.KaiFaPingTai.RightModel
 				aWeiTuoRenBiaoShi = _WeiTuoRenBiaoShis.Split(',');
 				for (i=0; i<aWeiTuoRenBiaoShi.Length; i++)
 				{
-					processor = new CProcessor(_FuWuQiBiaoShi, Convert.ToInt64(aWeiTuoRenBiaoShi[i].ToString()),alWenZhongBiaoShi);
-					_cols.Add(aWeiTuoRenBiaoShi[i].ToString(),processor);
+					processor = new CProcessor(_FuWuQiBiaoShi, Convert.ToInt64(aWeiTuoRenBiaoShi[i]),alWenZhongBiaoShi);
+					_cols.Add(aWeiTuoRenBiaoShi[i],processor);
 				}
 
 				_ProcessorBiaoShis = _ProcessorBiaoShis + "," + _WeiTuoRenBiaoShis ;
