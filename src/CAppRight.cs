@@ -456,7 +456,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
 					// export use the write rules. Other codes are ignored. When a code repeats,
 					// the last entry wins.
 					switch(item.DuiXiangBiaoShi) {
-						case 101://读
+						case CDocAttachRihtIndex.DocReadIndex://读
 							if (this.IsBusyTemplateAdmin)
 							{
 								aoDoc.ReadPermission = true;
@@ -468,7 +468,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
 							else
 								aoDoc.ReadPermission = false;
 							break;
-						case 102://写
+						case CDocAttachRihtIndex.DocWriteIndex://写
 							if (this.IsBusyTemplateAdmin)
 							{
 								aoDoc.WritePermission = true;
@@ -480,7 +480,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
 							else
 								aoDoc.WritePermission = false;
 							break;
-						case 105://打印
+						case CDocAttachRihtIndex.DocPrintIndex://打印
 							if (this.IsBusyTemplateAdmin)
 							{
 								aoDoc.PrintPermission = true;
@@ -492,7 +492,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
 							else
 								aoDoc.PrintPermission = false;
 							break;
-						case 103://批注
+						case CDocAttachRihtIndex.DocMarkIndex://批注
 							if (this.IsBusyTemplateAdmin)
 							{
 								aoDoc.MarkPermission = true;
@@ -504,7 +504,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
 							else
 								aoDoc.MarkPermission = false;
 							break;
-						case 104://导出
+						case CDocAttachRihtIndex.DocCopyOutIndex://导出
 							if (this.IsBusyTemplateAdmin)
 							{
 								aoDoc.CopyOutPermission = true;
@@ -574,7 +574,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
 					PRITATO.KaiFaPingTai.FormPlat.DataWork.CFormAttDocRight item = oFormAttRights.Item(iRight);
 					// Only the first 200 entry counts. A read denial returns at once, leaving add
 					// and delete flags as they were.
-					if (item.DuiXiangBiaoShi == 200)//读
+					if (item.DuiXiangBiaoShi == CDocAttachRihtIndex.AttahcReadIndex)//读
 					{
 						iResult = this.ProcessReadPermission((int)item.QuanXianLeiXing, item.HuanJieQuanXian, item.XiTongQuanXian);
 						if (iResult > 0)
@@ -591,7 +591,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
 				for (iRight=0; iRight<iCount; iRight++)
 				{
 					PRITATO.KaiFaPingTai.FormPlat.DataWork.CFormAttDocRight item = oFormAttRights.Item(iRight);
-					if (item.DuiXiangBiaoShi == 201)//添加
+					if (item.DuiXiangBiaoShi == CDocAttachRihtIndex.AttachAddIndex)//添加
 					{
 						iResult = this.ProcessWritePermission((int)item.QuanXianLeiXing, item.HuanJieQuanXian, item.XiTongQuanXian);
 						if (iResult > 0)
@@ -608,7 +608,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
 				for (iRight=0; iRight<iCount; iRight++)
 				{
 					PRITATO.KaiFaPingTai.FormPlat.DataWork.CFormAttDocRight item = oFormAttRights.Item(iRight);
-					if (item.DuiXiangBiaoShi == 202)//删除
+					if (item.DuiXiangBiaoShi == CDocAttachRihtIndex.AttachDelAllIndex)//删除
 					{
 						iResult = this.ProcessWritePermission((int)item.QuanXianLeiXing, item.HuanJieQuanXian, item.XiTongQuanXian);
 						if (iResult > 0)

@@ -198,7 +198,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
             switch (aeTransType)
             {
                 case TransactType.WaitTransact:
-                    strSQL = strSQL + asTableName + ".LiuZhuanZhuangTai =" + "0" + " And ";
+                    strSQL = strSQL + asTableName + ".LiuZhuanZhuangTai =" + (int)DealStatus.WaitReceive + " And ";
                     strSQL = strSQL + asTableName +
                         ".HuanJieBiaoShi In (Select HuanJieBiaoShi From P_PiHe_HuanJieShiLi " +
                         " Where P_PiHe_HuanJieShiLi.ShiLiBiaoShi=" + asTableName + ".LiuChengShiLi"+
@@ -207,7 +207,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
                     break;
 
                 case TransactType.WaitRead:
-                    strSQL = strSQL + asTableName + ".LiuZhuanZhuangTai =" + "0" + " And ";
+                    strSQL = strSQL + asTableName + ".LiuZhuanZhuangTai =" + (int)DealStatus.WaitReceive + " And ";
                     strSQL = strSQL + asTableName +
                         ".HuanJieBiaoShi In (Select HuanJieBiaoShi From P_PiHe_HuanJieShiLi " +
                         " Where P_PiHe_HuanJieShiLi.ShiLiBiaoShi=" + asTableName + ".LiuChengShiLi"+
@@ -216,13 +216,13 @@ namespace PRITATO.KaiFaPingTai.RightModel
                     break;
                     
                 case TransactType.NewCommentTip:
-                    strSQL = strSQL + asTableName + ".LiuZhuanZhuangTai = " + "4" + " And " +
+                    strSQL = strSQL + asTableName + ".LiuZhuanZhuangTai = " + (int)DealStatus.Sended + " And " +
                         asTableName + ".XinYiJianShiFouTiXing=1 ";
                         strSQL += " And (";
                     break;
 
                 case TransactType.InTransact:
-                    strSQL = strSQL + asTableName + ".LiuZhuanZhuangTai =" + "3" + " And ";
+                    strSQL = strSQL + asTableName + ".LiuZhuanZhuangTai =" + (int)DealStatus.InProcess + " And ";
                     strSQL = strSQL + asTableName +
                         ".HuanJieBiaoShi In (Select HuanJieBiaoShi From P_PiHe_HuanJieShiLi " +
                         " Where P_PiHe_HuanJieShiLi.ShiLiBiaoShi=" + asTableName + ".LiuChengShiLi" +
@@ -231,7 +231,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
                     break;
 
                 case TransactType.ReadOver:
-                    strSQL = strSQL + asTableName + ".LiuZhuanZhuangTai =" + "4" + " And ";
+                    strSQL = strSQL + asTableName + ".LiuZhuanZhuangTai =" + (int)DealStatus.Sended + " And ";
                     strSQL = strSQL + asTableName +
                         ".HuanJieBiaoShi In (Select HuanJieBiaoShi From P_PiHe_HuanJieShiLi " +
                         " Where P_PiHe_HuanJieShiLi.ShiLiBiaoShi=" + asTableName + ".LiuChengShiLi" +
@@ -240,7 +240,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
                     break;
 
                 case TransactType.TransactOver:
-                    strSQL = strSQL + asTableName + ".LiuZhuanZhuangTai =" + "4" + " And ";
+                    strSQL = strSQL + asTableName + ".LiuZhuanZhuangTai =" + (int)DealStatus.Sended + " And ";
                     strSQL = strSQL + asTableName +
                         ".HuanJieBiaoShi In (Select HuanJieBiaoShi From P_PiHe_HuanJieShiLi " +
                         " Where P_PiHe_HuanJieShiLi.ShiLiBiaoShi=" + asTableName + ".LiuChengShiLi" +
@@ -249,7 +249,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
                     break;
 
                 case TransactType.inReading:
-                    strSQL = strSQL + asTableName + ".LiuZhuanZhuangTai =" + "3" + " And ";
+                    strSQL = strSQL + asTableName + ".LiuZhuanZhuangTai =" + (int)DealStatus.InProcess + " And ";
                     strSQL = strSQL + asTableName +
                         ".HuanJieBiaoShi In (Select HuanJieBiaoShi From P_PiHe_HuanJieShiLi " +
                         " Where P_PiHe_HuanJieShiLi.ShiLiBiaoShi=" + asTableName + ".LiuChengShiLi" +
@@ -258,16 +258,16 @@ namespace PRITATO.KaiFaPingTai.RightModel
                     break;
 
                 case TransactType.InTransactAndInReading:
-                    strSQL = strSQL + asTableName + ".LiuZhuanZhuangTai =" + "3" + " And (";
+                    strSQL = strSQL + asTableName + ".LiuZhuanZhuangTai =" + (int)DealStatus.InProcess + " And (";
                     break;
 
                 case TransactType.TransactOverAndReadOver:
-                    strSQL = strSQL + asTableName + ".LiuZhuanZhuangTai =" + "4" + " And (";
+                    strSQL = strSQL + asTableName + ".LiuZhuanZhuangTai =" + (int)DealStatus.Sended + " And (";
                     break;
 
                 case TransactType.WaitReadAndInReading:
-                    strSQL = strSQL + asTableName + ".LiuZhuanZhuangTai in(" + "0" +
-                        "," + "3" + ") And ";
+                    strSQL = strSQL + asTableName + ".LiuZhuanZhuangTai in(" + (int)DealStatus.WaitReceive +
+                        "," + (int)DealStatus.InProcess + ") And ";
                     strSQL = strSQL + asTableName +
                         ".HuanJieBiaoShi In (Select HuanJieBiaoShi From P_PiHe_HuanJieShiLi " +
                         " Where P_PiHe_HuanJieShiLi.ShiLiBiaoShi=" + asTableName + ".LiuChengShiLi" +
@@ -276,8 +276,8 @@ namespace PRITATO.KaiFaPingTai.RightModel
                     break;
 
                 case TransactType.WaitTransactAndInTransact:
-                    strSQL = strSQL + asTableName + ".LiuZhuanZhuangTai in(" + "0" +
-                        "," + "3" + ") And ";
+                    strSQL = strSQL + asTableName + ".LiuZhuanZhuangTai in(" + (int)DealStatus.WaitReceive +
+                        "," + (int)DealStatus.InProcess + ") And ";
                     strSQL = strSQL + asTableName +
                         ".HuanJieBiaoShi In (Select HuanJieBiaoShi From P_PiHe_HuanJieShiLi " +
                         " Where P_PiHe_HuanJieShiLi.ShiLiBiaoShi=" + asTableName + ".LiuChengShiLi" +
@@ -286,12 +286,12 @@ namespace PRITATO.KaiFaPingTai.RightModel
                     break;
 
                 case TransactType.WaitTransactAndWaitRead:
-                    strSQL = strSQL + asTableName + ".LiuZhuanZhuangTai =" + "0" + " And (";
+                    strSQL = strSQL + asTableName + ".LiuZhuanZhuangTai =" + (int)DealStatus.WaitReceive + " And (";
                     break;
 
                 case TransactType.AllWaitAndIn:
-                    strSQL = strSQL + asTableName + ".LiuZhuanZhuangTai in(" + "0" +
-                        "," + "3" + ") And ( ";
+                    strSQL = strSQL + asTableName + ".LiuZhuanZhuangTai in(" + (int)DealStatus.WaitReceive +
+                        "," + (int)DealStatus.InProcess + ") And ( ";
                     break;
 
 

@@ -111,7 +111,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
 
 		public bool IsBusyCatoAdmin(long alWenZhongBiaoShi)
 		{
-			if(GetRightCount(alWenZhongBiaoShi, 1, 101) > 0) return true; else return false;
+			if(GetRightCount(alWenZhongBiaoShi, (int)CInfoType.BusyCato, CRightIndex.YingYongFenLeiGuanLiYuan) > 0) return true; else return false;
 		}
 
 		public string GetBusyTemplateRightIndex(long alDuiXiangBiaoShi)
