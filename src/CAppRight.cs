@@ -381,7 +381,6 @@ namespace PRITATO.KaiFaPingTai.RightModel
 					PRITATO.KaiFaPingTai.FormPlat.DataWork.CFormAttDocRight aoFormAttRight = this._CurDataWork.FormDocAttachsRights.Item(iNum1);
 					if (aoFormAttRight.QuanXianDuiXiang == 0)
 					{
-						int iResult = (int)aoFormAttRight.QuanXianLeiXing;
 						PRITATO.KaiFaPingTai.FormPlat.DataWork.CFormTab aoFormTab = aoFormTabs.Item(aoFormAttRight.BiaoDanDaiMa);
 						if (aoFormTab == null)
 						{

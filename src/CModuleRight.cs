@@ -290,7 +290,6 @@ namespace PRITATO.KaiFaPingTai.RightModel
 						lsNewSql = lsNewSql + " Or WuJiFenLeiBiaoShi=" + lsSub;
 						lsNewSql = lsNewSql + " Or LiuJiFenLeiBiaoShi=" + lsSub;
 						lsNewSql = lsNewSql + ")";
-						lcDs = new DataSet();
 						lcDs = cDB.OpenData(lsNewSql);
 						for(int i=0; i<lcDs.Tables[0].Rows.Count; i++)
 						{

@@ -34,8 +34,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
 		{
 			try
 			{
-				CProcessor processor = (CProcessor)_cols.Item(index);
-				return processor;
+				return (CProcessor)_cols.Item(index);
 			}
 			catch
 			{
@@ -47,8 +46,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
 		{
 			try
 			{
-                CProcessor processor = (CProcessor)_cols.Item(key);
-				return processor;
+                return (CProcessor)_cols.Item(key);
 			}
 			catch
 			{

@@ -374,8 +374,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
 		/// <returns></returns>
 		public bool IsKaiFaPingTaiAdmin(long alUserBiaoShi)
 		{
-			bool bRet = HasRight(alUserBiaoShi, "开发平台管理员") > 0;
-			return bRet;
+			return HasRight(alUserBiaoShi, "开发平台管理员") > 0;
 		}
 		#endregion
 
