@@ -1564,9 +1564,9 @@ namespace PRITATO.KaiFaPingTai.RightModel
 				")) Or ( BiaoShi in (Select LiuJiDanWeiBiaoShi From DW_JiGouFenLei Where biaoshi= "+_CurUserBiaoShi+
 				")) Or ( BiaoShi in (Select ZuBiaoShi From DW_JiGouFenLei Where biaoshi= "+_CurUserBiaoShi+
 				")) )";
-			SysData oCacheArray = new SysData();
+			SysData oSysData = new SysData();
 			System.Data.DataSet ds;
-			ds = oCacheArray.OpenData(strSQL);
+			ds = oSysData.OpenData(strSQL);
 			if(ds != null && ds.Tables.Count > 0){
 				for(int i=0; i < ds.Tables[0].Rows.Count; i++){
 					stBu.Append(","+ds.Tables[0].Rows[i]["BiaoShi"].ToString());

@@ -1565,16 +1565,16 @@ namespace PRITATO.KaiFaPingTai.RightModel
                     if (vsErrorMsg != "") return vsErrorMsg;
                 }
                 #endregion
-                CFormTabs offft = _CurDataWork.Form.FormTabs;
+                CFormTabs oFormTabs = _CurDataWork.Form.FormTabs;
 
 
                 #region 没有设置权限时可以读所有的表单
                 // With no rights configured, every tab is readable.
                 if (_CurDataWork.FormDocAttachsRights.Count == 0)
                 {
-                    for (int i = 0; i < offft.Count; i++)
+                    for (int i = 0; i < oFormTabs.Count; i++)
                     {
-                        offft.Item(i).ReadPermission = true;
+                        oFormTabs.Item(i).ReadPermission = true;
                     }//for
                     return vsErrorMsg;
                 }//if
@@ -1591,9 +1591,9 @@ namespace PRITATO.KaiFaPingTai.RightModel
 
                     if (_colProcessor.Item(i).IsBusyTemplateAdmin == true)
                     {
-                        for (int j = 0; j < offft.Count; j++)
+                        for (int j = 0; j < oFormTabs.Count; j++)
                         {
-                            offft.Item(j).ReadPermission = true;
+                            oFormTabs.Item(j).ReadPermission = true;
                         }//for
                         return vsErrorMsg;
                     }//if
@@ -1614,7 +1614,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
                     if (orw.QuanXianDuiXiang == 0)
                     {
                         #region 浏览表单的权限
-                        CFormTab ofTab = offft.Item(orw.BiaoDanDaiMa);
+                        CFormTab ofTab = oFormTabs.Item(orw.BiaoDanDaiMa);
                         // A right that names a tab not on this form is ignored.
                         if (ofTab == null) continue;//没有对应的表单时，继续循环
 
@@ -1658,10 +1658,10 @@ namespace PRITATO.KaiFaPingTai.RightModel
                 #endregion
 
                 #region 赋值
-                CFormAttDocRights ofaRoot = null;
+                CFormAttDocRights oFormAttRights = null;
                 // Rights already loaded on the data work take priority over a fresh query.
                 if (_CurDataWork != null && _CurDataWork.FormDocAttachsRights != null)
-                    ofaRoot = _CurDataWork.FormDocAttachsRights;
+                    oFormAttRights = _CurDataWork.FormDocAttachsRights;
                 #endregion
 
                 #region 赋值
@@ -1670,22 +1670,22 @@ namespace PRITATO.KaiFaPingTai.RightModel
                 #endregion
 
                 #region 如果为空的话，要初始化
-                if (ofaRoot == null)
+                if (oFormAttRights == null)
                 {
-                    ofaRoot = new CFormAttDocRights(_FuWuQiBiaoShi);
+                    oFormAttRights = new CFormAttDocRights(_FuWuQiBiaoShi);
                     // A positive instance id loads the rights stored for that instance; otherwise
                     // the template rights of the document type are used.
                     if (alWenZhongShiLi > 0)
-                        vsErrorMsg = ofaRoot.Init("QuanXianDuiXiang=1 And WenZhongShiLi=" + alWenZhongShiLi.ToString(), "");
+                        vsErrorMsg = oFormAttRights.Init("QuanXianDuiXiang=1 And WenZhongShiLi=" + alWenZhongShiLi.ToString(), "");
                     else
-                        vsErrorMsg = ofaRoot.InitByTemplate("QuanXianDuiXiang=1 And WenZhongBiaoShi=" + _WenZhongBiaoShi.ToString(), "");
+                        vsErrorMsg = oFormAttRights.InitByTemplate("QuanXianDuiXiang=1 And WenZhongBiaoShi=" + _WenZhongBiaoShi.ToString(), "");
                 }//if
                 #endregion
 
                 if (vsErrorMsg != "") return vsErrorMsg;
 
                 #region 判断参数
-                int viCount = ofaRoot.Count;
+                int viCount = oFormAttRights.Count;
 
                 #endregion
                 #region 没有设置正文权限的情况
@@ -1706,7 +1706,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
                 CFormAttDocRight orw;
                 for (int vi = 0; vi < viCount; vi++)
                 {
-                    orw = ofaRoot.Item(vi);
+                    orw = oFormAttRights.Item(vi);
                     #region 判断参数
                     if (_colProcessor == null)
                     {
@@ -1836,9 +1836,9 @@ namespace PRITATO.KaiFaPingTai.RightModel
                 #endregion
 
                 #region 赋值
-                CFormAttDocRights ofaRoot = null;
+                CFormAttDocRights oFormAttRights = null;
                 if (_CurDataWork != null && _CurDataWork.FormDocAttachsRights != null)
-                    ofaRoot = _CurDataWork.FormDocAttachsRights;
+                    oFormAttRights = _CurDataWork.FormDocAttachsRights;
                 #endregion
 
                 #region 赋值
@@ -1847,22 +1847,22 @@ namespace PRITATO.KaiFaPingTai.RightModel
                 #endregion
 
                 #region 如果为空的话，要初始化
-                if (ofaRoot == null)
+                if (oFormAttRights == null)
                 {
-                    ofaRoot = new CFormAttDocRights(_FuWuQiBiaoShi);
+                    oFormAttRights = new CFormAttDocRights(_FuWuQiBiaoShi);
                     // A positive instance id loads the rights stored for that instance; otherwise
                     // the template rights of the document type are used.
                     if (alWenZhongShiLi > 0)
-                        vsErrorMsg = ofaRoot.Init("QuanXianDuiXiang=2 And WenZhongShiLi=" + alWenZhongShiLi.ToString(), "");
+                        vsErrorMsg = oFormAttRights.Init("QuanXianDuiXiang=2 And WenZhongShiLi=" + alWenZhongShiLi.ToString(), "");
                     else
-                        vsErrorMsg = ofaRoot.InitByTemplate("QuanXianDuiXiang=2 And WenZhongBiaoShi=" + _WenZhongBiaoShi.ToString(), "");
+                        vsErrorMsg = oFormAttRights.InitByTemplate("QuanXianDuiXiang=2 And WenZhongBiaoShi=" + _WenZhongBiaoShi.ToString(), "");
                 }//if
                 #endregion
 
                 if (vsErrorMsg != "") return vsErrorMsg;
 
                 #region 判断参数
-                int viCount = ofaRoot.Count;
+                int viCount = oFormAttRights.Count;
 
                 //从组角色表中取值
                 #region 
@@ -1894,7 +1894,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
                 int viResult = 0;
                 for (int vi = 0; vi < viCount; vi++)
                 {
-                    CFormAttDocRight orw = ofaRoot.Item(vi);
+                    CFormAttDocRight orw = oFormAttRights.Item(vi);
                     // Only the first eForm rule sets the read right.
                     if (orw.DuiXiangBiaoShi == (int)CFormAttDocRightsDuiXiang.eForm)//判断当前对象是不是浏览附件
                     {
@@ -1919,7 +1919,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
                 #region 判断该用户是否有读写附件的权限
                 for (int vi = 0; vi < viCount; vi++)
                 {
-                    CFormAttDocRight orw = ofaRoot.Item(vi);
+                    CFormAttDocRight orw = oFormAttRights.Item(vi);
                     if (orw.DuiXiangBiaoShi == (int)CFormAttDocRightsDuiXiang.eFormAttWrite)//判断当前对象是不是读写附件
                     {
                         #region 编辑权限
@@ -1940,7 +1940,7 @@ namespace PRITATO.KaiFaPingTai.RightModel
                 bool vbDeletePermission = false;
                 for (int vi = 0; vi < viCount; vi++)
                 {
-                    CFormAttDocRight orw = ofaRoot.Item(vi);
+                    CFormAttDocRight orw = oFormAttRights.Item(vi);
                     if (orw.DuiXiangBiaoShi == (int)CFormAttDocRightsDuiXiang.eFormAttDelete)//判断当前对象是不是删除附件
                     {
                         #region 删除权限
